@@ -24,10 +24,10 @@ public class GameTests : IDisposable
 
 	public void Dispose() { File.Delete(prefs); }
 
-	static Game Playing(int track)
+	static Game Playing()
 	{
 		Game game = new Game();
-		game.Run("track " + track);
+		game.Run("track 0");
 		game.Wait(3.2f);
 		return game;
 	}
@@ -47,6 +47,8 @@ public class GameTests : IDisposable
 	static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual);
 
 	string LastBanner() => output.ToString().Split('\n').Last(l => l.StartsWith("banner: "));
+
+	string LastLine() => output.ToString().Trim().Split('\n').Last();
 
 	[Fact]
 	public void StartClearsThePreferencesOfAnotherVersionAndShowsTheTrackList()
@@ -89,7 +91,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void SteeringTurnsAHundredDegreesASecondSlowerAboveAHundredRpmDownToThreeTenths()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		game.Run("left on");
 		game.Wait(0.5f);
 		game.Run("left off");
@@ -109,7 +111,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void PauseAndResumeByButtonAndEscape()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		game.Run("click pause");
 		string time = game.timeText.text;
 		game.Wait(1f);
@@ -128,7 +130,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void OffTheRoadTheGameIsOverAfterASecondThenRestartAndExit()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		game.Run("move 0 10 25");
 		game.Wait(1.5f);
 		Assert.False(game.gameOverMenu.gameObject.activeSelf);
@@ -141,7 +143,7 @@ public class GameTests : IDisposable
 		Near(new Vector3(0, 1.1f, 15), game.Ball.transform.position);
 		Assert.True(game.countdownText.gameObject.activeSelf);
 		game.Run("click exit");
-		Assert.Equal("no such button on screen", output.ToString().Trim().Split('\n').Last());
+		Assert.Equal("no such button on screen", LastLine());
 		game.Wait(3.2f);
 		game.Run("click pause");
 		game.Run("click exit");
@@ -182,12 +184,12 @@ public class GameTests : IDisposable
 	{
 		Game game = new Game();
 		game.Run("click music");
-		Assert.EndsWith("sound stopped: music", output.ToString().Trim());
+		Assert.Equal("sound stopped: music", LastLine());
 		game = new Game();
 		Assert.False(game.musicToggle.transform.GetChild(0).gameObject.activeSelf);
 		Assert.True(game.musicToggle.transform.GetChild(1).gameObject.activeSelf);
 		game.Run("click music");
-		Assert.EndsWith("sound: music", output.ToString().Trim());
+		Assert.Equal("sound: music", LastLine());
 		Assert.True(game.musicToggle.transform.GetChild(0).gameObject.activeSelf);
 	}
 
@@ -258,7 +260,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void BallDrivesTowardItsRpmCapRaisedForThreeSecondsBySpeedCubesAndBrakesAtTheFinish()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		WheelCollider wheel = game.Ball.wheel;
 		float[] torque = new[] { "150", "250" }.Select(rpm =>
 		{
@@ -271,7 +273,7 @@ public class GameTests : IDisposable
 		game.Wait(0.1f);
 		Assert.Equal(50f, wheel.motorTorque);
 		Assert.Empty(GameObject.FindGameObjectsWithTag("speedcube"));
-		Assert.Equal("sound: speed at volume 0.50", output.ToString().Trim().Split('\n').Last());
+		Assert.Equal("sound: speed at volume 0.50", LastLine());
 		game.Wait(3f);
 		Assert.Equal(0f, wheel.motorTorque);
 		game.Run("rpm 150");
@@ -284,7 +286,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void LandingPlaysBySpeedAndSpawnsParticlesFromThePool()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		for (int landing = 0; landing < 2; landing++)
 		{
 			game.Run("move 0 10 25");
@@ -292,7 +294,7 @@ public class GameTests : IDisposable
 			game.Run("hit road 7");
 			game.Run("move 0 1.1 25");
 			game.Wait(0.1f);
-			Assert.Equal("sound: landing at volume 0.70", output.ToString().Trim().Split('\n').Last());
+			Assert.Equal("sound: landing at volume 0.70", LastLine());
 			GameObject particles = GameObject.Find("HitParticles(Clone)");
 			Assert.Same(game.level.transform, particles.transform.parent);
 			particles.SetActive(false);
@@ -303,7 +305,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void MineKnocksTheBallAwayFlashesTheScreenAndHidesOnlyAfterItsSound()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		GameObject mine = GameObject.FindGameObjectsWithTag("mine")[0];
 		Image flash = GameObject.Find("DisplayFlash").GetComponent<Image>();
 		game.Run("hit mine");
@@ -320,7 +322,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void MenuFlashesItsButtonsOneAfterAnother()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		game.Run("click pause");
 		Func<string[]> last = () => game.pauseMenu.anibuts.Select(b => b.GetComponent<Animator>().triggers.Last()).ToArray();
 		Assert.Equal(new[] { "flashButton", "disable", "disable" }, last());
@@ -333,7 +335,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void MovingPlaneSwingsAlongItsRightAxisEveryTwoSeconds()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		game.level.InitLevel("/2A0P3M");
 		Transform plane = GameObject.FindGameObjectsWithTag("mplane")[0].transform;
 		Vector3 start = plane.position, right = plane.rotation * Vector3.right;
@@ -346,7 +348,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void CameraChasesTheBallFromFiveUnitsLookingAtIt()
 	{
-		Game game = Playing(0);
+		Game game = Playing();
 		game.Run("move 0 1.1 45");
 		game.Wait(3f);
 		Transform camera = GameObject.Find("Main Camera").transform;
