@@ -157,6 +157,11 @@ public class Game
 
 	public Ball Ball => GameObject.Find("Ball(Clone)")?.GetComponent<Ball>();
 
+	/// <summary>
+	/// The ball's heading in degrees, turning right from the track's start direction.
+	/// </summary>
+	public float Heading => Mathf.Atan2(Ball.transform.forward.x, Ball.transform.forward.z) * Mathf.Rad2Deg;
+
 	public void Wait(float seconds)
 	{
 		for (int i = Mathf.RoundToInt(seconds / FrameTime); i > 0; i--)
@@ -273,9 +278,8 @@ public class Game
 		Ball ball = Ball;
 		if (ball == null)
 			return;
-		Vector3 forward = ball.transform.forward;
 		Console.WriteLine("ball: at {0} heading {1:0} rpm {2} motor torque {3} skid {4} flash {5:0.00} dead {6:0.00}", ball.transform.position,
-			Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg, ball.wheel.rpm, ball.wheel.motorTorque,
+			Heading, ball.wheel.rpm, ball.wheel.motorTorque,
 			ball.transform.Find("SkidParticles").GetComponent<ParticleSystem>().emissionRate,
 			GameObject.Find("DisplayFlash").GetComponent<Image>().color.a, ball.deadCounter);
 	}

@@ -42,8 +42,6 @@ public class GameTests : IDisposable
 	static string[] Tracks(Game game) => game.trackMenu.levelList.transform.Cast<Transform>().Select(b => b.Find("Text").GetComponent<Text>().text + "|" +
 		b.Find("Time").GetComponent<Text>().text + "|" + (b.GetComponent<TrackButtonScript>().locked ? "locked" : "open")).ToArray();
 
-	static float Heading(Game game) => Mathf.Atan2(game.Ball.transform.forward.x, game.Ball.transform.forward.z) * Mathf.Rad2Deg;
-
 	static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual);
 
 	string LastBanner() => output.ToString().Split('\n').Last(l => l.StartsWith("banner: "));
@@ -95,15 +93,15 @@ public class GameTests : IDisposable
 		game.Run("left on");
 		game.Wait(0.5f);
 		game.Run("left off");
-		Assert.Equal(-50f, Heading(game), 0);
+		Assert.Equal(-50f, game.Heading, 0);
 		float[] turned = new[] { "0", "200", "1000" }.Select(rpm =>
 		{
-			float before = Heading(game);
+			float before = game.Heading;
 			game.Run("rpm " + rpm);
 			game.Run("hold d");
 			game.Wait(1f);
 			game.Run("release d");
-			return Heading(game) - before;
+			return game.Heading - before;
 		}).ToArray();
 		Assert.Equal(new[] { 100f, 50f, 30f }, turned.Select(t => (float)Math.Round(t)));
 	}
