@@ -196,9 +196,9 @@ public class Ball : MonoBehaviour
             {
                 ps.emissionRate = 0;
             }
+            lastrpm = wheel.rpm;
         }
         else { ps.emissionRate = 0; }
-        lastrpm = wheel.rpm;
     }
 
 

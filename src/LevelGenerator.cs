@@ -195,7 +195,7 @@ public class LevelGenerator : MonoBehaviour {
 			meshCollider.smoothSphereCollisions = true;
 			matrix *= block.nextm;
 			position = matrix.MultiplyPoint3x4 (Vector3.zero);
-			if (position.y < minimumY)
+			if (position.y - 10f < minimumY)
 				minimumY = position.y - 10f;
 		}
 	}

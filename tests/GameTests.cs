@@ -232,6 +232,9 @@ public class GameTests : IDisposable
 		}
 		Assert.Equal(22.5f, Mathf.Acos(Vector3.Dot(pieces[1].forward, pieces[2].forward)) * Mathf.Rad2Deg, 2);
 		Assert.Equal(90f, Mathf.Acos(Vector3.Dot(pieces[2].forward, pieces[3].forward)) * Mathf.Rad2Deg, 2);
+		game.level.InitLevel("d||");
+		Transform last = game.level.transform.Cast<Transform>().Last();
+		Assert.Equal((last.position + last.forward * 10).y - 10, game.level.minimumY, 3);
 	}
 
 	[Fact]
