@@ -407,7 +407,7 @@ public class GameState : MonoBehaviour
                 // best.
                 int oldhighscore = PlayerPrefs.GetInt(levelName, System.Int32.MaxValue);
                 // Scores are stored as whole milliseconds, so 12.3456 s becomes 12346.
-                int newScore = (int)Mathf.RoundToInt(time * 1000.0f);
+                int newScore = Mathf.RoundToInt(time * 1000.0f);
 
                 scoreText.text = ScoreString(newScore);
                 if (newScore < oldhighscore)

@@ -267,8 +267,8 @@ public class LevelGenerator : MonoBehaviour {
 			for (int row = 0; row < vh; row++) {
 				for (int col = 0; col < vw; col++) {
 					int index = row * vw + col;
-					float x = (float)col / (float)(vw - 1);
-					float y = (float)row / (float)(vh - 1);
+					float x = (float)col / (vw - 1);
+					float y = (float)row / (vh - 1);
 					vertices[index] = mdel (x, y, out ok).MultiplyPoint3x4 (new Vector3 ((x - 0.5f) * bw, 0f, 0f));
 					valid[index] = ok;
 					uv[index] = new Vector2 (x, y);
