@@ -99,8 +99,8 @@ public class LevelGenerator : MonoBehaviour {
 		float phase = 0f;
 		clear ();
 		GameObject current = null;
-		Matrix4x4 matrix = Matrix4x4.TRS (Vector3.zero, Quaternion.Euler (0f, 0f, 0f), Vector3.one);
-		Vector3 position = new Vector3 (0f, 0f, 0f);
+		Matrix4x4 matrix = Matrix4x4.TRS (Vector3.zero, Quaternion.identity, Vector3.one);
+		Vector3 position = Vector3.zero;
 		light.transform.rotation = lightDefaultRotation;
 		minimumY = 0f;
 		bool negative = false;
@@ -318,7 +318,7 @@ public class LevelGenerator : MonoBehaviour {
 		public void Straight () {
 			Matrix4x4 m = new Matrix4x4 ();
 			GenerateMesh ((float x, float y, out bool ok) => {
-				m.SetTRS (new Vector3 (0f, 0f, y * bh), Quaternion.Euler (new Vector3 (0f, 0f, 0f)), Vector3.one);
+				m.SetTRS (new Vector3 (0f, 0f, y * bh), Quaternion.identity, Vector3.one);
 				ok = true;
 				return m;
 			});
@@ -390,7 +390,7 @@ public class LevelGenerator : MonoBehaviour {
 				r = -r;
 			GenerateMesh ((float x, float y, out bool ok) => {
 				float f = logisticf (y);
-				m.SetTRS (new Vector3 (0f, 0f), Quaternion.Euler (new Vector3 (0f, 0f, f * z)), Vector3.one);
+				m.SetTRS (Vector3.zero, Quaternion.Euler (new Vector3 (0f, 0f, f * z)), Vector3.one);
 				trm.SetTRS (new Vector3 (r, 0f, 0f), Quaternion.identity, Vector3.one);
 				mr.SetTRS (Vector3.zero, Quaternion.Euler (new Vector3 (0f, f * yr, 0f)), Vector3.one);
 				ok = true;
@@ -409,7 +409,7 @@ public class LevelGenerator : MonoBehaviour {
 			if (yr > 0f)
 				r = -r;
 			GenerateMesh ((float x, float y, out bool ok) => {
-				m.SetTRS (new Vector3 (0f, 0f), Quaternion.Euler (new Vector3 (0f, 0f, y * z)), Vector3.one);
+				m.SetTRS (Vector3.zero, Quaternion.Euler (new Vector3 (0f, 0f, y * z)), Vector3.one);
 				trm.SetTRS (new Vector3 (r, 0f, 0f), Quaternion.identity, Vector3.one);
 				mr.SetTRS (Vector3.zero, Quaternion.Euler (new Vector3 (0f, y * yr, 0f)), Vector3.one);
 				ok = true;
