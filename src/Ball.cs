@@ -80,8 +80,7 @@ public class Ball : MonoBehaviour
 	public void Init()
 	{
 		RaycastHit info;
-		bool p = Physics.Raycast(transform.position, -transform.up, out info);
-        if (p)
+        if (Physics.Raycast(transform.position, -transform.up, out info))
         {
 			// Moves down so the hit surface ends up 1.1 below the pivot; a 3 unit gap moves it
 			// 1.9.
@@ -93,8 +92,7 @@ public class Ball : MonoBehaviour
     {
 
         RaycastHit hit;
-        bool hitTest = Physics.Raycast(transform.position, -transform.up, out hit);
-        if (hitTest)
+        if (Physics.Raycast(transform.position, -transform.up, out hit))
         {
             hitNormal = hit.normal;
             height = hit.distance;
@@ -102,7 +100,6 @@ public class Ball : MonoBehaviour
         }
 
         WheelHit whit;
-        float accum = 0;
         // Fades from white to clear over one second after a mine hit.
         displayFlash.color = Color.Lerp(Color.white, transparent, Time.time - flashTime);
         if (wheel.GetGroundHit(out whit))
@@ -123,8 +120,6 @@ public class Ball : MonoBehaviour
                     jumpSource.PlayOneShot(hitSound, v);
                 }
             }
-            accum = whit.forwardSlip + whit.sidewaysSlip;
-
             if (whit.collider.gameObject.tag == "road")
             {
                 RoadScript rs = whit.collider.gameObject.GetComponent<RoadScript>();
@@ -178,7 +173,7 @@ public class Ball : MonoBehaviour
         {
 
             // Turn the emitter around when the spin reverses so the spray stays behind the wheel.
-            if (((lastrpm < 0) != (wheel.rpm < 0)))
+            if ((lastrpm < 0) != (wheel.rpm < 0))
             {
                 ps.transform.Rotate(Vector3.up * 180);
             }

@@ -238,8 +238,7 @@ public class GameState : MonoBehaviour
 
     bool LevelAvailable(String level)
     {
-        string levelname = String.Format("levels/" + level);
-        TextAsset lvl = Resources.Load(levelname) as TextAsset;
+        TextAsset lvl = Resources.Load("levels/" + level) as TextAsset;
         if (lvl == null)
         {
             return false;
@@ -253,8 +252,7 @@ public class GameState : MonoBehaviour
     bool LoadLevel()
     {
         // Read levels
-        string levelname = String.Format("levels/" + levelName);
-        TextAsset lvl = Resources.Load(levelname) as TextAsset;
+        TextAsset lvl = Resources.Load("levels/" + levelName) as TextAsset;
         if (lvl == null)
         {
             return false;

@@ -87,7 +87,6 @@ namespace UnityEngine
 	public struct WheelHit
 	{
 		public Vector3 point, normal;
-		public float forwardSlip, sidewaysSlip;
 		public Collider collider;
 	}
 
