@@ -6,9 +6,9 @@ public class TrackButtonScript : MonoBehaviour {
 	private int index;
 
 	//set the track index
-	public void SetLabel(int idx, string title, string time, bool locke){
+	public void SetLabel(int idx, string title, string time, bool isLocked){
 		// Kept public because the click handler reads it to ignore locked tracks.
-		locked = locke;
+		locked = isLocked;
 		index = idx;
 		transform.FindChild ("Locked").gameObject.SetActive(locked);
 

@@ -88,7 +88,7 @@ public class TrackMenuScript : MenuScript {
 				locked = false;				
 			}
 
-			button.GetComponent<TrackButtonScript> ().SetLabel (i, (i).ToString (),scores[i], locked);
+			button.GetComponent<TrackButtonScript> ().SetLabel (i, i.ToString (),scores[i], locked);
 
 			//copy the index so each listener keeps its own value
 			int idx = i;
